@@ -666,7 +666,7 @@ public class UnitEntity : MonoBehaviour
 
     public virtual void AttackStart() { }
 
-    public void SetAnimation(eState state, bool loop)
+    public void SetAnimation(eState state, bool loop = true)
     {
         // A frozen unit ignores every animation change, including Death.
         if (_isFreeze)
