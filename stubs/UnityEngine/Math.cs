@@ -243,7 +243,9 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random _rng = new System.Random();
+        static System.Random _rng = new System.Random();
+
+        public static void InitState(int seed) => _rng = new System.Random(seed);
 
         /// <summary>A float between min and max (both ends allowed).</summary>
         public static float Range(float min, float max) => min + (max - min) * (float)_rng.NextDouble();
