@@ -253,6 +253,7 @@ namespace UnityEngine
             if (obj._destroyed) return;
             if (obj is GameObject go)
             {
+                Physics2D.EndContacts(go);
                 if (go.activeInHierarchy) SleepTree(go);
                 MarkDestroyed(go);
                 go._transform.SetParentRaw(null);

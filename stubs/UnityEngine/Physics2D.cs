@@ -87,6 +87,28 @@ namespace UnityEngine
 
         internal static void Reset() => _contacts.Clear();
 
+        /// <summary>
+        /// Ends the contacts of a tree that is being destroyed while its parts can still be read, as
+        /// Unity sends the exits when the colliders go.
+        /// </summary>
+        internal static void EndContacts(GameObject go)
+        {
+            foreach (var pair in _contacts.ToArray())
+            {
+                var (a, b) = pair.Value;
+                if (!InTree(a, go) && !InTree(b, go)) continue;
+                _contacts.Remove(pair.Key);
+                Notify(a, b, pair.Key.Item3, "Exit");
+            }
+        }
+
+        static bool InTree(Component c, GameObject root)
+        {
+            for (var t = c.transform; t != null; t = t.parent)
+                if (t == root.transform) return true;
+            return false;
+        }
+
         /// <summary>Moves the bodies, then sends enter/exit for pairs that began or ended touching.</summary>
         internal static void Step(Component[] all)
         {
