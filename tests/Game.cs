@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 static class Game
 {
-    public static readonly string Prefs = Path.Combine(Path.GetTempPath(), "battle-tests-prefs.txt");
+    public static readonly string Prefs = Path.Combine(Path.GetTempPath(), "battle-tests-prefs-" + Environment.ProcessId + ".txt");
 
     /// <summary>A fresh world: saved data dropped unless keepSave, random numbers seeded.</summary>
     public static void Start(bool keepSave = false, int seed = 1)
