@@ -16,6 +16,7 @@ static class Game
     public static void Start(bool keepSave = false, int seed = 1)
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Prefs);
+        Environment.SetEnvironmentVariable("LANG", "en_US.UTF-8");   // the tests read the English texts
         Engine.Reset();
         if (!keepSave)
             File.Delete(Prefs);
