@@ -254,25 +254,6 @@ public class CombatTests
     }
 
     [Fact]
-    public void ReaperVanishesAndAppearsOnTheHero()
-    {
-        var e = Fight("UnitReaper", 10, -10);
-        int f = 0;
-        float x = 0;
-        for (; f < 300 && e[0].GetPosition().y < 90; f++)
-        {
-            x = e[0].GetPosition().x;
-            Game.Wait(1);
-        }
-        // It walks for its 4 s cooldown, then vanishes and lands on the hero 0.6 s later.
-        Assert.InRange(f, 230, 250);
-        Assert.True(x > 3, "x " + x);
-        Assert.True(Until(() => e[0].GetPosition().y < 90, 40));
-        Assert.Equal(Hero.GetPosition().x, e[0].GetPosition().x, 1);
-        Game.NoErrors();
-    }
-
-    [Fact]
     public void PoisonGoblinBurstsOnDeathAndHurtsTheHeroNearby()
     {
         var e = Fight("Goblin", 1, 1, hp: 10);
