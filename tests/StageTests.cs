@@ -127,6 +127,7 @@ public class StageTests
         Assert.All(MNData.instance._myItemSlotList, i => Assert.True(i.IsNull()));
         Game.Do("click Bonus1");
         Assert.Equal("no active object named Bonus2", Commands.Run("click Bonus2"));
+        CvsBattle.instance.OnClickGoblin();   // a stray second press once the bonus is taken
         var gems = MNData.instance._myItemSlotList.Where(i => !i.IsNull()).ToList();
         var gem = Assert.Single(gems);
         Assert.Equal(1, gem._rate);
