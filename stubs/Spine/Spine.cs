@@ -32,8 +32,6 @@ namespace Spine
     {
         public Animation Animation { get; internal set; }
         public bool Loop { get; internal set; }
-        /// <summary>Time played on this entry (a non-looping one stops at its Duration).</summary>
-        public float TrackTime => (float)time;
         internal double time;
         internal int loopsDone, nextEvent;
         internal bool completed;
@@ -60,8 +58,6 @@ namespace Spine
         readonly List<TrackEntry> tracks = new List<TrackEntry>();
 
         public AnimationState(Func<Spine.Unity.SkeletonDataAsset> data) { this.data = data; }
-
-        public TrackEntry GetCurrent(int trackIndex) => trackIndex < tracks.Count ? tracks[trackIndex] : null;
 
         /// <summary>Starts the named animation on the track; throws if the skeleton data lacks it.</summary>
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)

@@ -113,26 +113,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>() => _components.Where(c => c is T && !c._destroyed).Cast<T>().ToArray();
-
-        /// <summary>Self first, then children depth first; only active objects unless includeInactive.</summary>
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            Collect(this, includeInactive, list);
-            return list.ToArray();
-        }
-
-        static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
-        {
-            if (!includeInactive && !go.activeInHierarchy) return;
-            list.AddRange(go.GetComponents<T>());
-            foreach (var child in go._transform._children.ToArray())
-                Collect(child.gameObject, includeInactive, list);
-        }
-
         /// <summary>The first active object with that name.</summary>
         public static GameObject Find(string name) =>
             Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
@@ -148,9 +128,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
         internal virtual bool IsActiveForFind() => _gameObject.activeInHierarchy;
     }
@@ -182,12 +159,10 @@ namespace UnityEngine
         internal bool _started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
         public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
         public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-        public void CancelInvoke() => Engine.CancelInvoke(this, null);
 
         public static void print(object message) => Debug.Log(message);
     }

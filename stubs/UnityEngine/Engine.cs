@@ -218,7 +218,7 @@ namespace UnityEngine
             _invokes.Any(i => i.target == (object)target && i.method == method);
 
         internal static void CancelInvoke(MonoBehaviour target, string method) =>
-            _invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
+            _invokes.RemoveAll(i => i.target == (object)target && i.method == method);
 
         static void RunInvokes()
         {
@@ -397,9 +397,6 @@ namespace UnityEngine
 
         public static void PointerUp(GameObject go, Vector2 screenPos) =>
             Dispatch<IPointerUpHandler>(go, screenPos, (h, e) => h.OnPointerUp(e));
-
-        public static void EndDrag(GameObject go, Vector2 screenPos) =>
-            Dispatch<IEndDragHandler>(go, screenPos, (h, e) => h.OnEndDrag(e));
 
         /// <summary>Pointer down and up at the object's position, then the click (a Button invokes onClick).</summary>
         public static void Click(GameObject go)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): vectors, quaternions, colours, Mathf, Bounds, Rect and Random.
+// Stand-in for the Unity engine (UnityEngine): vectors, quaternions, colours, Mathf, Bounds and Random.
 using System;
 using System.Globalization;
 
@@ -231,16 +231,6 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct Rect
-    {
-        public float x;
-        public float y;
-        public float width;
-        public float height;
-
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-    }
-
     public static class Random
     {
         static System.Random _rng = new System.Random();

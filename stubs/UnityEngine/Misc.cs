@@ -165,7 +165,6 @@ namespace UnityEngine
 
         public void SetColor(int nameID, Color value) => _values[nameID] = value;
         public void SetFloat(int nameID, float value) => _values[nameID] = value;
-        public Color GetColor(int nameID) => _values.TryGetValue(nameID, out var v) && v is Color c ? c : default;
         public float GetFloat(int nameID) => _values.TryGetValue(nameID, out var v) && v is float f ? f : 0f;
     }
 

@@ -15,7 +15,6 @@ namespace UnityEngine
         internal Transform() { }
 
         public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
-        public Quaternion localRotation { get => _localRotation; set => _localRotation = Safe(value); }
         public Vector3 localScale { get => _localScale; set => _localScale = value; }
 
         static Quaternion Safe(Quaternion q) =>
@@ -31,9 +30,6 @@ namespace UnityEngine
         {
             get { var t = this; while (t._parent != null) t = t._parent; return t; }
         }
-
-        public int childCount => _children.Count;
-        public Transform GetChild(int index) => _children[index];
 
         /// <summary>A child by name; "a/b" walks down the path.</summary>
         public Transform Find(string path)
@@ -129,8 +125,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta;
-
-        public Rect rect => new Rect(-sizeDelta.x / 2f, -sizeDelta.y / 2f, sizeDelta.x, sizeDelta.y);
     }
 
     public static class RectTransformUtility
