@@ -342,9 +342,11 @@ namespace UnityEngine
 
             Physics2D.Step(_components.ToArray());
 
-            foreach (var mb in Behaviours())
+            // Behaviours added from here on have not started, so one list serves Update and LateUpdate.
+            var started = Behaviours();
+            foreach (var mb in started)
                 if (mb._started && mb.isActiveAndEnabled) Send(mb, "Update");
-            foreach (var mb in Behaviours())
+            foreach (var mb in started)
                 if (mb._started && mb.isActiveAndEnabled) Send(mb, "LateUpdate");
 
             RunCoroutines();
