@@ -46,42 +46,30 @@ namespace DG.Tweening
         }
 
         /// <summary>Kills the running tweens whose id Equals this one (ids are often strings built at runtime).</summary>
-        public static int Kill(object id, bool complete = false)
-        {
-            int n = 0;
-            foreach (Tween t in active.ToArray())
-            {
-                if (!t.killed && Equals(t.id, id)) { KillTween(t, complete); n++; }
-            }
-            return n;
-        }
+        public static int Kill(object id, bool complete = false) => KillWhere(t => Equals(t.id, id), complete);
 
         public static int KillAll(bool complete = false)
         {
-            int n = 0;
-            foreach (Tween t in active.ToArray())
-            {
-                if (!t.killed) { KillTween(t, complete); n++; }
-            }
+            int n = KillWhere(t => true, complete);
             active.Clear();
             return n;
         }
 
         // ShortcutExtensions.DOKill: the running tweens of that target.
-        internal static int KillTarget(UnityEngine.Object target, bool complete)
+        internal static int KillTarget(UnityEngine.Object target, bool complete) =>
+            KillWhere(t => ReferenceEquals(t.target, target), complete);
+
+        static int KillWhere(Func<Tween, bool> match, bool complete)
         {
             int n = 0;
             foreach (Tween t in active.ToArray())
             {
-                if (!t.killed && ReferenceEquals(t.target, target)) { KillTween(t, complete); n++; }
+                if (t.killed || !match(t)) continue;
+                if (complete) { Guard(t, t.Complete); }
+                t.killed = true;
+                n++;
             }
             return n;
-        }
-
-        static void KillTween(Tween t, bool complete)
-        {
-            if (complete) { Guard(t, t.Complete); }
-            t.killed = true;
         }
 
         internal static T Add<T>(T t) where T : Tween

@@ -32,48 +32,27 @@ namespace DG.Tweening
             return Make(tr, duration, () => from = tr.position, p => tr.position = Vector3.Lerp(from, end, p));
         }
 
-        // The single-axis moves change only that axis, reading the others each frame.
-        public static Tweener DOMoveX(this Transform tr, float end, float duration)
-        {
-            float from = 0f;
-            return Make(tr, duration, () => from = tr.position.x, p =>
-            {
-                Vector3 v = tr.position;
-                v.x = Mathf.Lerp(from, end, p);
-                tr.position = v;
-            });
-        }
+        public static Tweener DOMoveX(this Transform tr, float end, float duration) => MoveAxis(tr, false, false, end, duration);
+        public static Tweener DOMoveY(this Transform tr, float end, float duration) => MoveAxis(tr, false, true, end, duration);
+        public static Tweener DOLocalMoveX(this Transform tr, float end, float duration) => MoveAxis(tr, true, false, end, duration);
+        public static Tweener DOLocalMoveY(this Transform tr, float end, float duration) => MoveAxis(tr, true, true, end, duration);
 
-        public static Tweener DOMoveY(this Transform tr, float end, float duration)
+        // A single-axis move (x, or y) of the world or local position changes only that axis,
+        // reading the others each frame.
+        static Tweener MoveAxis(Transform tr, bool local, bool y, float end, float duration)
         {
             float from = 0f;
-            return Make(tr, duration, () => from = tr.position.y, p =>
+            return Make(tr, duration, () =>
             {
-                Vector3 v = tr.position;
-                v.y = Mathf.Lerp(from, end, p);
-                tr.position = v;
-            });
-        }
-
-        public static Tweener DOLocalMoveX(this Transform tr, float end, float duration)
-        {
-            float from = 0f;
-            return Make(tr, duration, () => from = tr.localPosition.x, p =>
+                Vector3 start = local ? tr.localPosition : tr.position;
+                from = y ? start.y : start.x;
+            }, p =>
             {
-                Vector3 v = tr.localPosition;
-                v.x = Mathf.Lerp(from, end, p);
-                tr.localPosition = v;
-            });
-        }
-
-        public static Tweener DOLocalMoveY(this Transform tr, float end, float duration)
-        {
-            float from = 0f;
-            return Make(tr, duration, () => from = tr.localPosition.y, p =>
-            {
-                Vector3 v = tr.localPosition;
-                v.y = Mathf.Lerp(from, end, p);
-                tr.localPosition = v;
+                Vector3 v = local ? tr.localPosition : tr.position;
+                if (y) v.y = Mathf.Lerp(from, end, p);
+                else v.x = Mathf.Lerp(from, end, p);
+                if (local) tr.localPosition = v;
+                else tr.position = v;
             });
         }
 
