@@ -59,7 +59,7 @@ public class GemTests
     }
 
     [Fact]
-    public void EquippedGemsRaiseHeroStatsOnTheNextRun()
+    public void EquippedGemsRaiseHeroStatsWhenTheGemBoxCloses()
     {
         Game.Start();
         Put(0, 1, 2);   // damage
@@ -71,9 +71,6 @@ public class GemTests
             Game.Do($"drag Slot{i} My{i}");
         Assert.Equal("0/0 0/0 0/0 0/0", Slots(4));
         Game.Do("click Close");
-        Assert.Equal(10, BattleScene.Hero._damage);
-
-        Game.Start(keepSave: true);
         var hero = BattleScene.Hero;
         for (int n = 0; n < 2; n++)
         {
