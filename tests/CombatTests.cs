@@ -241,7 +241,7 @@ public class CombatTests
         }
     }
 
-    /// <summary>Fails: the wyvern bursts on its own shooter the frame it is thrown (see the report).</summary>
+    /// <summary>The wyvern starts clear of its shooter's body, so it bursts on the ground, not on the shooter.</summary>
     [Fact]
     public void BeastHunterWyvernFallsOnTheHeroAndBurstsOnTheGround()
     {

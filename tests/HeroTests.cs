@@ -86,7 +86,7 @@ public class HeroTests
         Game.NoErrors();
     }
 
-    /// <summary>Fails on the stand-in: the Exit for a destroyed collider comes after its components are gone (see report).</summary>
+    /// <summary>A destroyed enemy's trigger exit comes while its components can still be read, so it leaves the list.</summary>
     [Fact]
     public void AttackRange_DropsAnEnemyKilledInside()
     {
