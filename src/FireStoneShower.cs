@@ -27,7 +27,8 @@ public class FireStoneShower : MonoBehaviour {
         _transform.position = startPos;
         _endPos = endPos;
         // After an early hit this tween keeps running, and its completion is ignored by the _isEnd
-        // guard.
+        // guard; a reuse kills it first, so it cannot move or end the new shot.
+        _transform.DOKill();
         _transform.DOMove(endPos, duration)
             .SetEase(Ease.Linear)
             .OnComplete(() => {

@@ -22,7 +22,7 @@ public class UnitBoss : UnitEnemy
 
     private void AngerMode()
     {
-        if (_isAngerMode)
+        if (_isAngerMode || IsDeath())
         {
             return;
         }

@@ -484,12 +484,11 @@ public class UnitEntity : MonoBehaviour
             return;
         }
 
-        // The getter always returns opaque white, so each step tweens from white: to alpha 0.7,
-        // then to 0, each over 0.1s.
+        // From opaque white the tint fades to alpha 0.7, then on to 0, each over 0.1s.
         Color color = new Color(1, 1, 1, 1);
         Sequence sequence = DOTween.Sequence();
-        sequence.Append(DOTween.To(() => color, x => SetSpineColorShader(x), new Color(1, 1, 1, 0.7f), 0.1f));
-        sequence.Append(DOTween.To(() => color, x => SetSpineColorShader(x), new Color(1, 1, 1, 0f), 0.1f));
+        sequence.Append(DOTween.To(() => color, x => { color = x; SetSpineColorShader(x); }, new Color(1, 1, 1, 0.7f), 0.1f));
+        sequence.Append(DOTween.To(() => color, x => { color = x; SetSpineColorShader(x); }, new Color(1, 1, 1, 0f), 0.1f));
         sequence.SetId($"SPINE_COLOR" + GetInstanceID());
     }
 

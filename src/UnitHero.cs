@@ -32,9 +32,6 @@ public class UnitHero : UnitEntity
             return;
         }
 
-        // The dash cooldown grows here before the stun and death checks, so it keeps counting
-        // while stunned or dead.
-        _dashCoolTime += Time.deltaTime;
         if (GetState() == eState.Stun){
             return;
         }
@@ -43,8 +40,7 @@ public class UnitHero : UnitEntity
             return;
         }
 
-        // This adds deltaTime a second time when not dashing and not yet cooled down, so the
-        // cooldown can fill twice as fast as real time.
+        // The dash cooldown only counts while alive, not stunned and not dashing.
         UpadteDashCoolTime();
         // 이동
         if(Input.GetKey(KeyCode.A) || _onClickLeftMove){
@@ -259,8 +255,8 @@ public class UnitHero : UnitEntity
         var seq = DOTween.Sequence();
         seq.SetLoops(-1);
         seq.SetId("INVI"+GetInstanceID());
-        seq.Append(DOTween.To(()=> color, x=> SetSpineColorShader(x), new Color(1, 1, 1, 0.7f), 0.15f));
-        seq.Append(DOTween.To(()=> color, x=> SetSpineColorShader(x), new Color(1, 1, 1, 0.0f), 0.15f));
+        seq.Append(DOTween.To(()=> color, x=> { color = x; SetSpineColorShader(x); }, new Color(1, 1, 1, 0.7f), 0.15f));
+        seq.Append(DOTween.To(()=> color, x=> { color = x; SetSpineColorShader(x); }, new Color(1, 1, 1, 0.0f), 0.15f));
     }
 
     protected override void OnDash()
