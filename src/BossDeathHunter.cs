@@ -24,7 +24,7 @@ public class BossDeathHunter : UnitBoss {
     /// Set for the 1.5 s of the speed attack; while true the arrow volley and another speed attack
     /// cannot start.
     /// </summary>
-    bool _isSppedAttakc = false;
+    bool _isSpeedAttack = false;
     bool _isHideMove = false;
 
     /// <summary>
@@ -136,12 +136,12 @@ public class BossDeathHunter : UnitBoss {
 
         // No return after ArrowShot, so the speed-attack check below still runs in the same frame;
         // both only need the volley to be idle.
-        if (_arrowShotCnt == -1 && _arrowShotCool >= _arrowShotCoolMax && Util.IsAttackState(GetState()) == false && _isSppedAttakc == false)
+        if (_arrowShotCnt == -1 && _arrowShotCool >= _arrowShotCoolMax && Util.IsAttackState(GetState()) == false && _isSpeedAttack == false)
         {
             ArrowShot();
         }
 
-        if (_arrowShotCnt == -1 && _speedAttackCool >= _speedAttackCoolMax && Util.IsAttackState(GetState()) == false && _isSppedAttakc == false)
+        if (_arrowShotCnt == -1 && _speedAttackCool >= _speedAttackCoolMax && Util.IsAttackState(GetState()) == false && _isSpeedAttack == false)
         {
             SpeedAttack();
             return;
@@ -162,7 +162,7 @@ public class BossDeathHunter : UnitBoss {
         if(_arrowShotCnt  == -1)
             _arrowShotCool += Time.deltaTime;
 
-        if (_isSppedAttakc == false)
+        if (_isSpeedAttack == false)
             _speedAttackCool += Time.deltaTime;
 
         _hideCoolTime += Time.deltaTime;
@@ -186,7 +186,7 @@ public class BossDeathHunter : UnitBoss {
 
     void SpeedAttack()
     {
-        this._isSppedAttakc = true;
+        this._isSpeedAttack = true;
         _attackSpeed = 3f;
         float tempCollSizeX = _attackRangeColl.GetColliderSizeX();
         // Widens the attack range to 30 so the boss attacks from anywhere during the 1.5 s burst;
@@ -199,7 +199,7 @@ public class BossDeathHunter : UnitBoss {
                 _speedAttackCoolMax = UnityEngine.Random.Range(7, 12);
                 _attackRangeColl.SetColliderSizeX(tempCollSizeX);
                 _speedAttackCool = 0f;
-                _isSppedAttakc = false;
+                _isSpeedAttack = false;
                 _attackSpeed = _tempAttackSpeed;
                 _speedAttackCoolMax = UnityEngine.Random.Range(5, 10);
 
@@ -215,7 +215,7 @@ public class BossDeathHunter : UnitBoss {
         TargetLookDirection();
         PlayAttackSound(1);
 
-        float angle_gap = 3f;
+        float offset_gap = 3f;
         int attack_cnt = 1;
         // The skin name sets the spread: "02" fires 2 arrows, "03" fires 3, and any other skin
         // fires 1. The speed attack and the volley always fire 1.
@@ -223,7 +223,7 @@ public class BossDeathHunter : UnitBoss {
             attack_cnt = 2;
         if (_spine.initialSkinName == "03")
             attack_cnt = 3;
-        if (_isSppedAttakc == true)
+        if (_isSpeedAttack == true)
             attack_cnt = 1;
 
         if (_arrowShotCnt != -1)
@@ -242,21 +242,21 @@ public class BossDeathHunter : UnitBoss {
             hitInfo._startPos = _tsAttackPos.position;
 
 
-            // The spread offsets are 0, -3 and +3 units on the x axis, not angles.
-            float angle = 0;
+            // The spread offsets are 0, -3 and +3 units on the x axis.
+            float offset = 0;
             if (i == 0)
-                angle = 0f;
+                offset = 0f;
             else if (i == 1)
-                angle -= angle_gap;
+                offset -= offset_gap;
             else if (i == 2)
-                angle += angle_gap;
+                offset += offset_gap;
 
             if (_arrowShotCnt != -1)
             {
                 _arrowShotCnt++;
                 // Volley arrows land 2, 4, 6, 8, 10 units in front of the boss, one step further
                 // with each call.
-                angle = 2 * _arrowShotCnt;
+                offset = 2 * _arrowShotCnt;
             }
 
             // When the remembered target position and the live target are on opposite sides of the
@@ -266,28 +266,28 @@ public class BossDeathHunter : UnitBoss {
             {
                 if (_targetEntity.GetPosition().x < GetPosition().x)
                 {
-                    hitInfo._endPos = new Vector3(_tempTargetPos.x + angle, -1.34f, _tempTargetPos.z);
+                    hitInfo._endPos = new Vector3(_tempTargetPos.x + offset, -1.34f, _tempTargetPos.z);
                 }
                 else
                 {
-                    hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + angle, -1.35f, _targetEntity.GetPosition().z);
+                    hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + offset, -1.35f, _targetEntity.GetPosition().z);
                 }
             }
             else if (_tempTargetPos.x < GetPosition().x)
             {
                 if (_targetEntity.GetPosition().x > GetPosition().x)
                 {
-                    hitInfo._endPos = new Vector3(_tempTargetPos.x + angle, -1.34f, _tempTargetPos.z);
+                    hitInfo._endPos = new Vector3(_tempTargetPos.x + offset, -1.34f, _tempTargetPos.z);
                 }
                 else
                 {
-                    hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + angle, -1.35f, _targetEntity.GetPosition().z);
+                    hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + offset, -1.35f, _targetEntity.GetPosition().z);
                 }
             }
 
             if(_arrowShotCnt  != -1 )
             {
-                hitInfo._endPos = new Vector3(GetPosition().x + GetDirection() * angle, -1.35f, _targetEntity.GetPosition().z);
+                hitInfo._endPos = new Vector3(GetPosition().x + GetDirection() * offset, -1.35f, _targetEntity.GetPosition().z);
             }
 
 

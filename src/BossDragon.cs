@@ -130,7 +130,7 @@ public class BossDragon : UnitBoss {
 
         PlayAttackSound(1);
 
-        float angle_gap = 2.5f;
+        float offset_gap = 2.5f;
         // j runs -1 to 3, giving x offsets of -2.5, 0, 2.5, 5 and 7.5, so the fan leans toward
         // positive x.
         for(int i = 0,j=-1; i < 5; j++,i++)
@@ -145,29 +145,28 @@ public class BossDragon : UnitBoss {
             hitInfo._projectileType = this._projectileType;
             hitInfo._projectileScale = 0.5f;
             hitInfo._startPos = _tsAttackPos.position;
-            float angle = 0;
-            angle = angle_gap * j;
+            float offset = offset_gap * j;
 
             if (_tempTargetPos.x > GetPosition().x)
             {
                 if (_targetEntity.GetPosition().x < GetPosition().x)
                 {
-                    hitInfo._endPos = new Vector3(_tempTargetPos.x + angle, -1.34f, _tempTargetPos.z);
+                    hitInfo._endPos = new Vector3(_tempTargetPos.x + offset, -1.34f, _tempTargetPos.z);
                 }
                 else
                 {
-                    hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + angle, -1.35f, _targetEntity.GetPosition().z);
+                    hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + offset, -1.35f, _targetEntity.GetPosition().z);
                 }
             }
             else if (_tempTargetPos.x < GetPosition().x)
             {
                 if (_targetEntity.GetPosition().x > GetPosition().x)
                 {
-                    hitInfo._endPos = new Vector3(_tempTargetPos.x + angle, -1.34f, _tempTargetPos.z);
+                    hitInfo._endPos = new Vector3(_tempTargetPos.x + offset, -1.34f, _tempTargetPos.z);
                 }
                 else
                 {
-                    hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + angle, -1.35f, _targetEntity.GetPosition().z);
+                    hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + offset, -1.35f, _targetEntity.GetPosition().z);
                 }
             }
 

@@ -575,13 +575,13 @@ public class CvsBattle : MonoBehaviour
     /// Hides every offered button, then drops the chosen one so it cannot be offered again; this
     /// shrinks the pool ShowSkill draws from.
     /// </summary>
-    public void RemoveBtnSkill(GameObject goSKillBtn)
+    public void RemoveBtnSkill(GameObject goSkillBtn)
     {
         for (int i = 0; i < _skillBtn.Count; i++)
         {
             _skillBtn[i].gameObject.SetActive(false);
         }
-        _skillBtn.Remove(goSKillBtn);
+        _skillBtn.Remove(goSkillBtn);
     }
 
     public void OnPointerDownLeft()

@@ -25,7 +25,7 @@ public class DamageText : MonoBehaviour
     /// A color equal to default (all-zero) means "use txtColor", so fully transparent black cannot
     /// be passed explicitly.
     /// </summary>
-    public void ActDamage(int ad, Color color = default, string damageStr = "", int fontSize = 35) {
+    public void ActDamage(int damage, Color color = default, string damageStr = "", int fontSize = 35) {
         go.SetActive(true);
         if (color.Equals(default))
         {
@@ -38,7 +38,7 @@ public class DamageText : MonoBehaviour
 
         transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y + 155f, 0f); ;
         _cg.alpha = 1f;
-        _textDamage.text = string.Format("{0} -{1}",damageStr, ad);
+        _textDamage.text = string.Format("{0} -{1}",damageStr, damage);
         _textDamage.fontSize = fontSize;
 
         int rndX = 0;

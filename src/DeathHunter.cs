@@ -13,17 +13,17 @@ public class DeathHunter : UnitEnemy
     {
         PlayAttackSound();
         float distance = 2f;
-        int _bulletNum = 3;
+        int bulletNum = 3;
         if (_spine.initialSkinName == "02")
         {
-            _bulletNum = 2;
+            bulletNum = 2;
         }
         else if (_spine.initialSkinName == "03")
         {
-            _bulletNum = 3;
+            bulletNum = 3;
         }
 
-        for (int i = 0; i < _bulletNum; i++)
+        for (int i = 0; i < bulletNum; i++)
         {
             HitInfo hitInfo = new HitInfo();
             hitInfo._damage = (int)(GetDamage());

@@ -67,9 +67,9 @@ public class DeathHunterProjectile : Projectile
         Vector3 endPos = _hitInfo._endPos - middlePos;
         // Progress is elapsed time over distance × _moveSpeed, so longer shots take longer; e.g. a
         // distance of 4 with speed 0.25 lands after about 1 s.
-        float speedThing = _curTime / (Vector2.Distance(_hitInfo._startPos, _hitInfo._endPos) * _moveSpeed);
+        float percent = _curTime / (Vector2.Distance(_hitInfo._startPos, _hitInfo._endPos) * _moveSpeed);
       
-        Vector3 centerTargetPos = Vector3.Slerp(startPos, endPos, speedThing) + middlePos;
+        Vector3 centerTargetPos = Vector3.Slerp(startPos, endPos, percent) + middlePos;
         Quaternion rotation;
         if (_curTime > 0.01f)
         {

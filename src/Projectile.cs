@@ -26,7 +26,7 @@ public class Projectile : MonoBehaviour
     private int _direction;
     protected eProjectileType _projectileType;
     protected Transform _transform;
-    private float _isGuideDistance;
+    private float _guideProgress;
     [SerializeField]
     protected string _name;
     [SerializeField]
@@ -62,7 +62,7 @@ public class Projectile : MonoBehaviour
 
         gameObject.SetActive(true);
         _hitInfo = hitInfo;
-        _isGuideDistance = -1;
+        _guideProgress = -1;
         _targetUnitEntity = targetUnitEntity;
         _projectileType = hitInfo._projectileType;
         _hitUnitList.Clear();
@@ -105,7 +105,7 @@ public class Projectile : MonoBehaviour
 
         _transform.DOPath(Path, 0.35f, PathType.CatmullRom, PathMode.TopDown2D).SetEase(Ease.Linear).OnComplete(() =>
         {
-            _isGuideDistance = 0;
+            _guideProgress = 0;
         });
     }
 
@@ -125,7 +125,7 @@ public class Projectile : MonoBehaviour
         }
         else if (_projectileType == eProjectileType.Guide)
         {
-            if (_isGuideDistance != -1)
+            if (_guideProgress != -1)
             {
                 if (_targetUnitEntity == null || _targetUnitEntity.IsDeath())
                 {
@@ -142,8 +142,8 @@ public class Projectile : MonoBehaviour
                     RemoveObject();
                     return;
                 }
-                _isGuideDistance += Time.deltaTime * 0.7f;
-                _transform.position = Vector3.Lerp(_transform.position, _targetUnitEntity.GetPosition(), _isGuideDistance);
+                _guideProgress += Time.deltaTime * 0.7f;
+                _transform.position = Vector3.Lerp(_transform.position, _targetUnitEntity.GetPosition(), _guideProgress);
             }
         }
     }

@@ -70,15 +70,15 @@ public class TrollArcher : UnitEnemy
             hitInfo._startPos = _tsAttackPos.position;
                     
             // 인터벌
-            float _plusInterval = 0;
+            float plusInterval = 0;
             if(i == 0){
-                _plusInterval = 0;
+                plusInterval = 0;
             }
             else if(i == 1){
-                _plusInterval -= interval;
+                plusInterval -= interval;
             }
             else if(i == 2){
-                _plusInterval += interval;
+                plusInterval += interval;
             }
 
             // 슛
@@ -88,18 +88,18 @@ public class TrollArcher : UnitEnemy
                 // the same x, _endPos is left unset.
                 if(_tempTargetPos.x > GetPosition().x){
                     if(_targetEntity.GetPosition().x < GetPosition().x){
-                        hitInfo._endPos = new Vector3(_tempTargetPos.x + _plusInterval, -1.34f, _tempTargetPos.z) ;
+                        hitInfo._endPos = new Vector3(_tempTargetPos.x + plusInterval, -1.34f, _tempTargetPos.z) ;
                     }
                     else{
-                        hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + _plusInterval, -1.35f, _targetEntity.GetPosition().z);
+                        hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + plusInterval, -1.35f, _targetEntity.GetPosition().z);
                     }
                 }
                 else if(_tempTargetPos.x < GetPosition().x){
                     if(_targetEntity.GetPosition().x > GetPosition().x){
-                        hitInfo._endPos = new Vector3(_tempTargetPos.x + _plusInterval, -1.34f, _tempTargetPos.z) ;
+                        hitInfo._endPos = new Vector3(_tempTargetPos.x + plusInterval, -1.34f, _tempTargetPos.z) ;
                     }
                     else{
-                        hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + _plusInterval, -1.35f, _targetEntity.GetPosition().z);
+                        hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + plusInterval, -1.35f, _targetEntity.GetPosition().z);
                     }
                 }
 

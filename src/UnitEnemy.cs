@@ -29,12 +29,12 @@ public class UnitEnemy : UnitEntity
         }
     }
 
-    void PoisonDeath(float _delay)
+    void PoisonDeath(float delay)
     {
-        Util.FxEndPos(new Vector2(GetPosition().x, -1.533f), _delay, 2.0f);
+        Util.FxEndPos(new Vector2(GetPosition().x, -1.533f), delay, 2.0f);
 
-        Sequence sequenece = DOTween.Sequence();
-        sequenece.InsertCallback(_delay, () =>
+        Sequence sequence = DOTween.Sequence();
+        sequence.InsertCallback(delay, () =>
         {
             MGSound.instance.PlaySingleEff("SkulBoom", 0.8f);
             Util.StartFX(new Vector2(GetPosition().x, -1.533f), "FX_Poison", 1.3f);
@@ -46,8 +46,8 @@ public class UnitEnemy : UnitEntity
     {
         if (_isEnemyDash && _dashCoolTime >= _dashMaxCoolTime && !IsDash())
         {
-            float _distance = Mathf.Abs(Vector2.Distance(_targetEntity.GetPosition(), GetPosition()));
-            if (_distance <= 5.5f && _distance >= 2)
+            float distance = Mathf.Abs(Vector2.Distance(_targetEntity.GetPosition(), GetPosition()));
+            if (distance <= 5.5f && distance >= 2)
             {
                 Dash(2f, 0.3f);
                 return true;
@@ -68,13 +68,13 @@ public class UnitEnemy : UnitEntity
         {
             return false;
         }
-        float _distance = Mathf.Abs(Vector2.Distance(_targetEntity.GetPosition(), GetPosition()));
-        if (_distance > 9f)
+        float distance = Mathf.Abs(Vector2.Distance(_targetEntity.GetPosition(), GetPosition()));
+        if (distance > 9f)
         {
             return false;
         }
 
-        if (_distance < 5.0f)
+        if (distance < 5.0f)
         {
             return false;
         }
@@ -85,17 +85,17 @@ public class UnitEnemy : UnitEntity
 
         SetAnimation(eState.Move, true);
         _spine.timeScale = 1.5f;
-        float _time = _distance * 0.11f;
+        float time = distance * 0.11f;
         Vector2 v2 = new Vector2(_targetEntity.GetPosition().x - GetDirection() * _attackRangeColl.transform.localPosition.x, _targetEntity.GetPosition().y);
 
-        Util.FxEndPos(new Vector2(v2.x, Util.GROUND_POS_Y), _time, 2.0f);
+        Util.FxEndPos(new Vector2(v2.x, Util.GROUND_POS_Y), time, 2.0f);
 
         Sequence sequence = DOTween.Sequence();
-        sequence.InsertCallback(_time - 0.2f, () =>
+        sequence.InsertCallback(time - 0.2f, () =>
         {
             MGSound.instance.PlaySingleEff("ground_attack2", 0.8f);
         });
-        _transform.DOJump(v2, _distance * 0.2f, 1, _time).SetEase(Ease.Linear).OnComplete(() =>
+        _transform.DOJump(v2, distance * 0.2f, 1, time).SetEase(Ease.Linear).OnComplete(() =>
         {
             if (IsDeath())
             { return; }

@@ -41,7 +41,7 @@ public class UnitHero : UnitEntity
         }
 
         // The dash cooldown only counts while alive, not stunned and not dashing.
-        UpadteDashCoolTime();
+        UpdateDashCoolTime();
         // 이동
         if(Input.GetKey(KeyCode.A) || _onClickLeftMove){
             Move(-1, eState.Move);
@@ -276,7 +276,7 @@ public class UnitHero : UnitEntity
     /// <summary>
     /// Stops adding time during a dash or once IsDashCoolTime reports true.
     /// </summary>
-    void UpadteDashCoolTime(){
+    void UpdateDashCoolTime(){
         if(IsDash() || IsDashCoolTime()){
             return;
         }
