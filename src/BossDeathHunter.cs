@@ -95,7 +95,7 @@ public class BossDeathHunter : UnitBoss {
             GameObject fx1 = MNObjectPool.instance.PopFromPool("FX_DethHunterSkill");
             fx1.transform.localScale = new Vector3(1,1,1);
             fx1.transform.position = GetPosition();
-            fx1.gameObject.SetActive(true);
+            fx1.SetActive(true);
 
             // Stops any running spine colour tween first, so it cannot overwrite the
             // half-transparent colour set below.
@@ -181,7 +181,7 @@ public class BossDeathHunter : UnitBoss {
         GameObject ob1 = MNObjectPool.instance.PopFromPool("FX_DethHunterSkill");
         ob1.transform.localScale = new Vector3(1, 1, 1);
         ob1.transform.position = GetPosition();
-        ob1.gameObject.SetActive(true);
+        ob1.SetActive(true);
     }
 
     void SpeedAttack()
@@ -232,7 +232,7 @@ public class BossDeathHunter : UnitBoss {
         for (int i = 0; i < attack_cnt; i++)
         {
             HitInfo hitInfo = new HitInfo();
-            hitInfo._damage = (int)(float)GetDamage();
+            hitInfo._damage = GetDamage();
             hitInfo._hitType = eHitType.Projectile;
             hitInfo._fontSize = 30;
             hitInfo._fontColor = Color.white;

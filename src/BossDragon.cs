@@ -84,7 +84,7 @@ public class BossDragon : UnitBoss {
         _isBlackHole = true;
 
         HitInfo hitInfo = new HitInfo();
-        hitInfo._damage = (int)(float)GetDamage();
+        hitInfo._damage = GetDamage();
         hitInfo._hitType = eHitType.Projectile;
         hitInfo._fontSize = 30;
         hitInfo._fontColor = Color.white;
@@ -137,7 +137,7 @@ public class BossDragon : UnitBoss {
         {
 
             HitInfo hitInfo = new HitInfo();
-            hitInfo._damage = (int)(float)GetDamage();
+            hitInfo._damage = GetDamage();
             hitInfo._hitType = eHitType.Projectile;
             hitInfo._fontSize = 30;
             hitInfo._fontColor = Color.white;

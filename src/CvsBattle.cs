@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using DG;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 
@@ -82,7 +81,7 @@ public class CvsBattle : MonoBehaviour
         {
             // Every tween is killed before the scene reload so no callback touches objects from
             // the unloaded scene.
-            DG.Tweening.DOTween.KillAll();
+            DOTween.KillAll();
             UnloadState();
             SceneManager.LoadScene(Util.SCENE_BATTLE);
         });
@@ -104,7 +103,7 @@ public class CvsBattle : MonoBehaviour
     {
         for (int i = 0; i < _skillBtn.Count; i++)
         {
-            _skillBtn[i].gameObject.SetActive(false);
+            _skillBtn[i].SetActive(false);
         }
 
         _adsPopup.SetActive(false);
@@ -185,7 +184,7 @@ public class CvsBattle : MonoBehaviour
 
     public void StartGame() {
         _txtBaseStage.gameObject.SetActive(false);
-        _goJoyStics.gameObject.SetActive(true);
+        _goJoyStics.SetActive(true);
         _goBestBg.SetActive(false);
         _btnStart.SetActive(false);
         _goShopBtn.SetActive(false);
@@ -196,7 +195,7 @@ public class CvsBattle : MonoBehaviour
 
         // The ad popup and the first skill choice wait until the camera has finished zooming out
         // to MAX_CAM_SIZE.
-        DG.Tweening.DOTween.To(() => Camera.main.orthographicSize, x => Camera.main.orthographicSize = x, Util.MAX_CAM_SIZE, 1f).OnComplete(()=> {
+        DOTween.To(() => Camera.main.orthographicSize, x => Camera.main.orthographicSize = x, Util.MAX_CAM_SIZE, 1f).OnComplete(()=> {
 
             if (MNData.instance._adsPass == 0 && MNData.instance._bossMode == -1) {
                 _adsPopup.SetActive(true); 
@@ -338,7 +337,7 @@ public class CvsBattle : MonoBehaviour
                     _txtNextStage.text = "All stages were cleared. It is now infinite stage.";
                 }
                 _cgNextStage.alpha = 0f;
-                DG.Tweening.DOTween.Sequence().InsertCallback(2.5f, () =>
+                DOTween.Sequence().InsertCallback(2.5f, () =>
                 {
                     _cgNextStage.DOFade(0f, 0.3f);
                 });
@@ -410,7 +409,7 @@ public class CvsBattle : MonoBehaviour
     public void LevelUp()
     {
         _goLevelUp.SetActive(true);
-        DG.Tweening.DOTween.Sequence().InsertCallback(2f, () =>
+        DOTween.Sequence().InsertCallback(2f, () =>
         {
             _goLevelUp.SetActive(false);
         });
@@ -488,7 +487,7 @@ public class CvsBattle : MonoBehaviour
             }
         });
 
-        DG.Tweening.DOTween.Sequence().InsertCallback(2f, () =>
+        DOTween.Sequence().InsertCallback(2f, () =>
         {
             _goUiRoot.SetActive(true);
             _sprBgShadow.DOFade(0f, 0.5f).SetUpdate(true);
@@ -512,7 +511,7 @@ public class CvsBattle : MonoBehaviour
             _cgBossName.DOFade(1f, 0.5f);
         });
 
-        DG.Tweening.DOTween.Sequence().InsertCallback(3f, () =>
+        DOTween.Sequence().InsertCallback(3f, () =>
         {
             _goUiRoot.SetActive(true);
             _cgBossName.DOFade(0f, 0.5f);
@@ -579,7 +578,7 @@ public class CvsBattle : MonoBehaviour
     {
         for (int i = 0; i < _skillBtn.Count; i++)
         {
-            _skillBtn[i].gameObject.SetActive(false);
+            _skillBtn[i].SetActive(false);
         }
         _skillBtn.Remove(goSkillBtn);
     }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DG;
 using DG.Tweening;
 
 public class DamageText : MonoBehaviour
@@ -36,7 +35,7 @@ public class DamageText : MonoBehaviour
             _textDamage.color = color;
         }
 
-        transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y + 155f, 0f); ;
+        transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y + 155f, 0f);
         _cg.alpha = 1f;
         _textDamage.text = string.Format("{0} -{1}",damageStr, damage);
         _textDamage.fontSize = fontSize;
@@ -53,11 +52,11 @@ public class DamageText : MonoBehaviour
             rndX = Random.Range(-10, -20);
         }
         
-        DG.Tweening.Sequence seq = DG.Tweening.DOTween.Sequence();
+        Sequence seq = DOTween.Sequence();
         // A single hop of 40–50 lasting 0.5 s, then a 0.15 s fade, after which the object goes
         // back to the "DamageText" pool.
         seq.Append(transform.DOLocalJump(new Vector3(transform.localPosition.x + rndX, transform.localPosition.y, transform.localPosition.z), Random.Range(40, 50), 1, 0.5f));
-        seq.Append(DG.Tweening.DOTween.To(() => _cg.alpha, x => _cg.alpha = x, 0f, 0.15f));
+        seq.Append(DOTween.To(() => _cg.alpha, x => _cg.alpha = x, 0f, 0.15f));
         seq.AppendCallback(() =>
         {
             MNObjectPool.instance.PushToPool("DamageText", this.gameObject);

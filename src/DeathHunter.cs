@@ -26,10 +26,10 @@ public class DeathHunter : UnitEnemy
         for (int i = 0; i < bulletNum; i++)
         {
             HitInfo hitInfo = new HitInfo();
-            hitInfo._damage = (int)(GetDamage());
+            hitInfo._damage = GetDamage();
             hitInfo._hitType = eHitType.Projectile;
             hitInfo._fontSize = 30;
-            hitInfo._fontColor = UnityEngine.Color.white;
+            hitInfo._fontColor = Color.white;
             hitInfo._unitEntity = this;
             hitInfo._projectileType = _projectileType;
             hitInfo._startPos = _tsAttackPos.position;
@@ -56,32 +56,32 @@ public class DeathHunter : UnitEnemy
             {
                 if (_targetEntity.GetPosition().x < GetPosition().x)
                 {
-                    hitInfo._endPos = new UnityEngine.Vector3(_tempTargetPos.x + multi, Util.GROUND_POS_Y - 0.19f, _tempTargetPos.z);
+                    hitInfo._endPos = new Vector3(_tempTargetPos.x + multi, Util.GROUND_POS_Y - 0.19f, _tempTargetPos.z);
                 }
                 else
                 {
-                    hitInfo._endPos = new UnityEngine.Vector3(_targetEntity.GetPosition().x + multi, Util.GROUND_POS_Y - 0.19f, _targetEntity.GetPosition().z);
+                    hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + multi, Util.GROUND_POS_Y - 0.19f, _targetEntity.GetPosition().z);
                 }
             }
             else if (_tempTargetPos.x < GetPosition().x)
             {
                 if (_targetEntity.GetPosition().x > GetPosition().x)
                 {
-                    hitInfo._endPos = new UnityEngine.Vector3(_tempTargetPos.x + multi, Util.GROUND_POS_Y - 0.19f, _tempTargetPos.z);
+                    hitInfo._endPos = new Vector3(_tempTargetPos.x + multi, Util.GROUND_POS_Y - 0.19f, _tempTargetPos.z);
                 }
                 else
                 {
-                    hitInfo._endPos = new UnityEngine.Vector3(_targetEntity.GetPosition().x + multi, Util.GROUND_POS_Y - 0.19f, _targetEntity.GetPosition().z);
+                    hitInfo._endPos = new Vector3(_targetEntity.GetPosition().x + multi, Util.GROUND_POS_Y - 0.19f, _targetEntity.GetPosition().z);
                 }
             }
 
-            UnityEngine.GameObject goEndPos = MNObjectPool.instance.PopFromPool("EndPos");
-            goEndPos.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
-            goEndPos.transform.position = new UnityEngine.Vector2(hitInfo._endPos.x, Util.GROUND_POS_Y);
+            GameObject goEndPos = MNObjectPool.instance.PopFromPool("EndPos");
+            goEndPos.transform.localScale = new Vector3(1f, 1f, 1f);
+            goEndPos.transform.position = new Vector2(hitInfo._endPos.x, Util.GROUND_POS_Y);
             goEndPos.GetComponent<EndPos>().Init(1f, 0.7f);
 
-            UnityEngine.GameObject goProjectile = MNObjectPool.instance.PopFromPool(_projectileName);
-            goProjectile.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
+            GameObject goProjectile = MNObjectPool.instance.PopFromPool(_projectileName);
+            goProjectile.transform.localScale = new Vector3(1f, 1f, 1f);
             goProjectile.transform.position = _tsAttackPos.position;
             goProjectile.GetComponent<Projectile>().Init(this, hitInfo);
         }

@@ -1,4 +1,3 @@
-using DG;
 using DG.Tweening;
 using UnityEngine;
 using Spine.Unity;
@@ -76,8 +75,7 @@ public class DeathHunterProjectile : Projectile
             // Divides by timeScale to keep the rotation consistent, with 1 used when paused so it
             // never divides by zero.
             float timeScale = Time.timeScale == 0f ? 1f : Time.timeScale;
-            float rotateZ = -((centerTargetPos.y - _transform.position.y) * (_rotateValue / timeScale));
-            rotateZ = ((centerTargetPos.y - _transform.position.y) * (_rotateValue / timeScale));
+            float rotateZ = ((centerTargetPos.y - _transform.position.y) * (_rotateValue / timeScale));
             if(Mathf.Abs(_transform.rotation.z - rotateZ) > 20f)
             {
                 rotateZ *= 0.75f;
@@ -106,7 +104,7 @@ public class DeathHunterProjectile : Projectile
         if (_spineDamage != null)
         {
             _spineDamage.state.SetAnimation(0, "Damgae", false);
-            DG.Tweening.DOTween.Sequence().InsertCallback(0.49f, () =>
+            DOTween.Sequence().InsertCallback(0.49f, () =>
             {
                 base.RemoveObject();
             });

@@ -23,8 +23,7 @@ public class DragonProjectile : Projectile {
         if (_curTime > 0.01f) {
             // Keeps the division defined while paused.
             float ts = Time.timeScale == 0 ? 1 : Time.timeScale;
-            float angle = -((targetPos.y - _transform.position.y) * (_rotateValue / ts));
-            angle = (targetPos.y - _transform.position.y) * (_rotateValue / ts);
+            float angle = (targetPos.y - _transform.position.y) * (_rotateValue / ts);
             if (Mathf.Abs(_transform.rotation.z - angle) > 20f) {
                 angle *= 0.75f;
             }

@@ -33,7 +33,6 @@ public class OrthoParallax : MonoBehaviour
 			{
 				float posZ = bg.transform.position.z;
 				float posY = bg.transform.position.y;
-				float posX = bg.transform.position.x;
 				Vector3 newPos = new Vector3(0, posY, posZ);
 				bg.transform.position = newPos;
 			}
@@ -53,8 +52,7 @@ public class OrthoParallax : MonoBehaviour
 			{
 				float posZ = bg.transform.position.z;
 				float posY = bg.transform.position.y;
-				float posX = bg.transform.position.x;
-				posX = cam.transform.position.x * bglayer.speedOverCam;
+				float posX = cam.transform.position.x * bglayer.speedOverCam;
 				Vector3 newPos = new Vector3(posX, posY, posZ);
 				bg.transform.position = newPos;
 			}

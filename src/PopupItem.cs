@@ -142,7 +142,6 @@ public class PopupItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
     {
         for (int i = 0; i < _slotList.Count; i++)
         {
-            Vector2 vec = Vector2.zero;
             if (RectTransformUtility.RectangleContainsScreenPoint(_slotList[i]._rt, _cam.ScreenToWorldPoint(pos)))
             {
                 return _slotList[i];
@@ -151,7 +150,6 @@ public class PopupItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 
         for(int i = 0; i < _mySlotList.Count; i++)
         {
-            Vector2 vec = Vector2.zero;
             if (RectTransformUtility.RectangleContainsScreenPoint(_mySlotList[i]._rt, _cam.ScreenToWorldPoint(pos)))
             {
                 return _mySlotList[i];
@@ -160,7 +158,6 @@ public class PopupItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 
         for(int i = 0; i < _bossSlotList.Count; i++)
         {
-            Vector2 vec = Vector2.zero;
             if (RectTransformUtility.RectangleContainsScreenPoint(_bossSlotList[i]._rt, _cam.ScreenToWorldPoint(pos)))
             {
                 return _bossSlotList[i];

@@ -1,4 +1,3 @@
-using Spine.Unity;
 using System.Collections;
 using UnityEngine;
 
@@ -12,9 +11,6 @@ public class SampleSkeletonFillUse : MonoBehaviour {
 	/// write to the same property block.
 	/// </summary>
 	IEnumerator Start () {
-		var skeletonAnimation = GetComponent<SkeletonAnimation>();
-		var skeletonState = skeletonAnimation.state;
-
 		meshRenderer = GetComponent<MeshRenderer>();
 		block = new MaterialPropertyBlock();
 		meshRenderer.SetPropertyBlock(block);

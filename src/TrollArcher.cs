@@ -61,7 +61,7 @@ public class TrollArcher : UnitEnemy
         // and 2 (-2 and +2) would only apply if j were raised.
         for(int j = 1, i = 0; i < j; ++i){
             var hitInfo = new HitInfo();
-            hitInfo._damage = (int)GetDamage();
+            hitInfo._damage = GetDamage();
             hitInfo._hitType = eHitType.Projectile;
             hitInfo._fontSize = 30;
             hitInfo._fontColor = Color.white;

@@ -11,7 +11,7 @@ public class UnitBeastHunter : UnitEnemy
     public override void Attack()
     {
         HitInfo hitInfo = new HitInfo();
-        hitInfo._damage = (int)GetDamage();
+        hitInfo._damage = GetDamage();
         hitInfo._hitType = eHitType.Projectile;
         hitInfo._fontSize = 30;
         hitInfo._fontColor = Color.white;

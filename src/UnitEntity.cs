@@ -489,7 +489,7 @@ public class UnitEntity : MonoBehaviour
         Sequence sequence = DOTween.Sequence();
         sequence.Append(DOTween.To(() => color, x => { color = x; SetSpineColorShader(x); }, new Color(1, 1, 1, 0.7f), 0.1f));
         sequence.Append(DOTween.To(() => color, x => { color = x; SetSpineColorShader(x); }, new Color(1, 1, 1, 0f), 0.1f));
-        sequence.SetId($"SPINE_COLOR" + GetInstanceID());
+        sequence.SetId("SPINE_COLOR" + GetInstanceID());
     }
 
     protected void Stun(float time)

@@ -181,7 +181,7 @@ public class UnitHero : UnitEntity
 
     HitInfo GetBaseHitInfo(){
         var hitInfo = new HitInfo();
-        hitInfo._damage = (int)GetDamage();
+        hitInfo._damage = GetDamage();
         hitInfo._hitType = eHitType.Projectile;
         hitInfo._fontSize = 30;
         hitInfo._fontColor = Color.white;

@@ -98,7 +98,7 @@ public static class Util
         var obj = MNObjectPool.instance.PopFromPool(fxName);
         obj.transform.position = pos;
         obj.transform.localScale = new Vector3(scale * direction, scale, scale);
-        obj.gameObject.SetActive(true);
+        obj.SetActive(true);
     }
 
     /// <summary>
