@@ -315,14 +315,14 @@ public class BossDeathHunter : UnitBoss {
             // warning timed from its distance and not the fixed 1 s.
             if (_arrowShotCnt != -1)
             {
-                Util.FxEndPos(new Vector2(hitInfo._endPos.x , -1.533f), 1, 0.7f);
+                Util.FxEndPos(new Vector2(hitInfo._endPos.x , Util.GROUND_POS_Y), 1, 0.7f);
             }
             else
             {
                 // The warning time is distance times _moveSpeed; e.g. 6 units at speed 0.2 gives
                 // 1.2 s.
                 float durationTime = Mathf.Abs(Vector2.Distance(hitInfo._endPos, GetPosition()));
-                Util.FxEndPos(new Vector2(hitInfo._endPos.x, -1.533f), durationTime * deathHunterProjectile._moveSpeed, 0.7f);
+                Util.FxEndPos(new Vector2(hitInfo._endPos.x, Util.GROUND_POS_Y), durationTime * deathHunterProjectile._moveSpeed, 0.7f);
             }
         }
     }

@@ -177,7 +177,7 @@ public class BossDragon : UnitBoss {
             projectile.Init(this,hitInfo);
 
             float durationTime = Mathf.Abs(Vector2.Distance(hitInfo._endPos, GetPosition()));
-            Util.FxEndPos(new Vector2(hitInfo._endPos.x, -1.533f), durationTime * projectile._moveSpeed, 1f);
+            Util.FxEndPos(new Vector2(hitInfo._endPos.x, Util.GROUND_POS_Y), durationTime * projectile._moveSpeed, 1f);
         }
     }
 

@@ -32,13 +32,13 @@ public class BossGriffin : UnitBoss {
         {
             // The strikes at 1 s, 1.5 s and 2 s after arriving have areas of 4, 6 and 8; the
             // cooldown is rerolled only after the last one.
-            Util.FxEndPos(new Vector2(GetPosition().x, -1.533f), 0.9f, 4f);
+            Util.FxEndPos(new Vector2(GetPosition().x, Util.GROUND_POS_Y), 0.9f, 4f);
             DOTween.Sequence().InsertCallback(1f, () =>
             {
                 MGSound.instance.PlaySingleEff("FxBoom");
                 StartCoroutine(Util.NewEarthQuake(0.1f));
                 Util.StartFX(GetPosition(), "FX_GriffinSkill",5f);
-                Util.FxEndPos(new Vector2(GetPosition().x , -1.533f), 0.4f, 6f);
+                Util.FxEndPos(new Vector2(GetPosition().x , Util.GROUND_POS_Y), 0.4f, 6f);
                 Util.OnColliderAttack(this, new Vector2(4, 4), GetPosition());
             });
 
@@ -47,7 +47,7 @@ public class BossGriffin : UnitBoss {
                 StartCoroutine(Util.NewEarthQuake(0.1f));
                 MGSound.instance.PlaySingleEff("FxBoom");
                 Util.StartFX(GetPosition(), "FX_GriffinSkill",6f);
-                Util.FxEndPos(new Vector2(GetPosition().x , -1.533f), 0.4f, 8f);
+                Util.FxEndPos(new Vector2(GetPosition().x , Util.GROUND_POS_Y), 0.4f, 8f);
                 Util.OnColliderAttack(this, new Vector2(6, 6), GetPosition());
             });
 

@@ -4,11 +4,11 @@ using Spine.Unity;
 using DG.Tweening;
 
 // 오크 챔피언 보스
+/// <summary>
+/// Orc champion that can rain fire stones across the whole arena or send a ground wave.
+/// </summary>
 public class BossOrcChampion : UnitBoss {
 
-    /// <summary>
-    /// Orc champion that can rain fire stones across the whole arena or send a ground wave.
-    /// </summary>
     int _fireStoneCnt;
     int _fireStoneCntMax;
     float _stoneRange;

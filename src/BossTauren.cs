@@ -184,7 +184,7 @@ public class BossTauren : UnitBoss {
         // up over the target.
         Vector2 endPos = new Vector2((_targetEntity.GetPosition().x - (GetDirection() * _attackRangeColl.transform.localPosition.x) ) , _targetEntity.GetPosition().y);
         
-        Util.FxEndPos(new Vector2(endPos.x + GetDirection() * _attackRangeColl.transform.localPosition.x , -1.533f ), 1.3f, _attackRangeColl.GetCollSize().x - 0.7f);
+        Util.FxEndPos(new Vector2(endPos.x + GetDirection() * _attackRangeColl.transform.localPosition.x , Util.GROUND_POS_Y), 1.3f, _attackRangeColl.GetCollSize().x - 0.7f);
 
         // Jump height is 0.3 times the distance and duration is 0.12 times it; e.g. at 10 units, 3
         // high over 1.2 s.

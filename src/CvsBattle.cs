@@ -419,7 +419,7 @@ public class CvsBattle : MonoBehaviour
     {
         // Level 13 and above is treated as the cap: the bar is shown full and no exp ratio is
         // computed.
-        if (MNBattle.instance.lv >= 13)
+        if (MNBattle.instance.lv >= MNBattle.MAX_LV)
         {
             _txtLv.text = "Max LV " + MNBattle.instance.lv.ToString();
             _sldExp.value = 1f;

@@ -29,7 +29,7 @@ public class MNBattle : Singleton<MNBattle>
     public bool _textMoveAttack;
     public List<UnitEntity> _enemyList = new List<UnitEntity>();
 
-    private const int MAX_LV = 13;
+    public const int MAX_LV = 13;
 
     private void Start()
     {

@@ -56,7 +56,7 @@ public class UnitBoss : UnitEnemy
         if (MNData.instance._bossMode != -1)
         {
             dropCount = 3;
-            if (MNData.instance._bossMode >= 13)
+            if (MNData.instance._bossMode >= Util.MAX_GEM_RATE)
             {
                 dropCount = 6;
             }
@@ -66,9 +66,9 @@ public class UnitBoss : UnitEnemy
                 Item item = new Item();
                 item._noti = true;
                 item._color = Random.Range(1, 5);
-                if(MNData.instance._bossMode >= 13)
+                if(MNData.instance._bossMode >= Util.MAX_GEM_RATE)
                 {
-                    item._rate = 13;
+                    item._rate = Util.MAX_GEM_RATE;
                 }
                 else
                 {

@@ -31,13 +31,13 @@ public class UnitEnemy : UnitEntity
 
     void PoisonDeath(float delay)
     {
-        Util.FxEndPos(new Vector2(GetPosition().x, -1.533f), delay, 2.0f);
+        Util.FxEndPos(new Vector2(GetPosition().x, Util.GROUND_POS_Y), delay, 2.0f);
 
         Sequence sequence = DOTween.Sequence();
         sequence.InsertCallback(delay, () =>
         {
             MGSound.instance.PlaySingleEff("SkulBoom", 0.8f);
-            Util.StartFX(new Vector2(GetPosition().x, -1.533f), "FX_Poison", 1.3f);
+            Util.StartFX(new Vector2(GetPosition().x, Util.GROUND_POS_Y), "FX_Poison", 1.3f);
             Util.OnColliderAttack(this, new Vector2(2.0f, 2.0f), GetPosition());
 
         });
@@ -204,7 +204,7 @@ public class UnitEnemy : UnitEntity
             {
                 if (_showEndPosTime != -1)
                 {
-                    Util.FxEndPos(new Vector2(_attackRangeColl.transform.position.x, -1.533f),
+                    Util.FxEndPos(new Vector2(_attackRangeColl.transform.position.x, Util.GROUND_POS_Y),
                         _showEndPosTime,
                         _attackRangeColl.GetCollSize().x);
                     _showEndPosTime = -1;
