@@ -20,7 +20,7 @@ public class MultiShot1 : MonoBehaviour
             aimPos = _boss._tempTargetPos;
         }
 
-        float angle_gap = 2.5f;
+        float offset_gap = 2.5f;
         // Offsets -2.5, 0, 2.5, 5 and 7.5 from the aim point.
         for (int i = 0, j = -1; i < 5; j++, i++)
         {
@@ -33,7 +33,7 @@ public class MultiShot1 : MonoBehaviour
             hitInfo._projectileType = _boss._projectileType;
             hitInfo._projectileScale = 0.5f;
             hitInfo._startPos = _boss._tsAttackPos.position;
-            hitInfo._endPos = new Vector3(aimPos.x + angle_gap * j, posY, aimPos.z);
+            hitInfo._endPos = new Vector3(aimPos.x + offset_gap * j, posY, aimPos.z);
 
             GameObject ob1 = MNObjectPool.instance.PopFromPool(_boss._projectileName);
             ob1.transform.localScale = new Vector3(1f, 1f, 1f);
